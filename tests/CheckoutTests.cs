@@ -12,6 +12,7 @@ namespace Checkout.Tests
     public class CheckoutTests : IDisposable
     {
         private const string PauseRows = "SELECT (SELECT COUNT(*) FROM PAUSE_ORDER) + (SELECT COUNT(*) FROM PAUSE_ORDER_ITEM) + (SELECT COUNT(*) FROM PRODUCT_STOCKTAKING_WEIGH)";
+        private const string StoreDate = "SELECT POSTING_DATE || ' ' || IS_SYNC FROM POSTING_DATE WHERE PRODUCT_STORE_ID = 'S01'";
         private readonly DateTime postingDate = new DateTime(2026, 12, 10);
         private readonly string file = Path.GetTempFileName();
 
@@ -52,7 +53,7 @@ namespace Checkout.Tests
             Assert.Equal("S", rt.flag);
             Assert.Equal(DBNull.Value, Query("SELECT REMARK FROM CHECKOUT_HEADER WHERE CHECKOUT_ID = 'C1' AND TOTAL_AMOUNT = 30"));
             Assert.Equal(2L, Query("SELECT COUNT(*) FROM CHECKOUT_ITEM WHERE CHECKOUT_ID = 'C1'"));
-            Assert.Equal(postingDate.AddDays(1).ToShortDateString() + " 0", Query("SELECT POSTING_DATE || ' ' || IS_SYNC FROM POSTING_DATE WHERE PRODUCT_STORE_ID = 'S01'"));
+            Assert.Equal(postingDate.AddDays(1).ToShortDateString() + " 0", Query(StoreDate));
             Assert.Equal(0L, Query(PauseRows));
         }
 
@@ -88,7 +89,7 @@ namespace Checkout.Tests
             ReturnBaseModel rt = DbBBLCheckout.updatePostingDate(postingDate, "S01");
 
             Assert.Equal("S", rt.flag);
-            Assert.Equal(postingDate.AddDays(1).ToShortDateString() + " 0", Query("SELECT POSTING_DATE || ' ' || IS_SYNC FROM POSTING_DATE WHERE PRODUCT_STORE_ID = 'S01'"));
+            Assert.Equal(postingDate.AddDays(1).ToShortDateString() + " 0", Query(StoreDate));
             Assert.Equal(0L, Query(PauseRows));
         }
     }
