@@ -95,6 +95,7 @@ namespace Checkout.DAL
 
                     if(result != 1){
                         sqlTran.Rollback();
+                        db.Close();
                         rt.flag = "F";
                         rt.msg = "保存数据失败.";
                         return rt;
@@ -113,6 +114,7 @@ namespace Checkout.DAL
                         if (result2 != 1)
                         {
                             sqlTran.Rollback();
+                            db.Close();
                             rt.flag = "F";
                             rt.msg = "保存数据失败.";
                             return rt;
@@ -132,6 +134,7 @@ namespace Checkout.DAL
                     if (result3 != 1)
                     {
                         sqlTran.Rollback();
+                        db.Close();
                         rt.flag = "F";
                         rt.msg = "保存数据失败.";
                         return rt;
@@ -189,6 +192,7 @@ namespace Checkout.DAL
 
                     if(result != 1){
                         sqlTran.Rollback();
+                        db.Close();
                         rt.flag = "F";
                         rt.msg = "保存数据失败.";
                         return rt;
