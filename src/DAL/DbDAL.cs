@@ -142,11 +142,11 @@ namespace Checkout.DAL
 
                     string pauseOrderSql = "DELETE FROM PAUSE_ORDER";
                     string pauseOrderItemSql = "DELETE FROM PAUSE_ORDER_ITEM";
-                    string SocktakingWeighSql = "DELETE FROM PRODUCT_STOCKTAKING_WEIGH";
+                    string stocktakingWeighSql = "DELETE FROM PRODUCT_STOCKTAKING_WEIGH";
 
                     int r1 = db.updateData(pauseOrderSql, param, conn, sqlTran);
                     int r2 = db.updateData(pauseOrderItemSql, param, conn, sqlTran);
-                    int r3 = db.updateData(SocktakingWeighSql, param, conn, sqlTran);
+                    int r3 = db.updateData(stocktakingWeighSql, param, conn, sqlTran);
 
                     sqlTran.Commit();
                     db.Close();
@@ -201,11 +201,11 @@ namespace Checkout.DAL
 
                     string pauseOrderSql = "DELETE FROM PAUSE_ORDER";
                     string pauseOrderItemSql = "DELETE FROM PAUSE_ORDER_ITEM";
-                    string SocktakingWeighSql = "DELETE FROM PRODUCT_STOCKTAKING_WEIGH";
+                    string stocktakingWeighSql = "DELETE FROM PRODUCT_STOCKTAKING_WEIGH";
 
                     int r1 = db.updateData(pauseOrderSql, param, conn, sqlTran);
                     int r2 = db.updateData(pauseOrderItemSql, param, conn, sqlTran);
-                    int r3 = db.updateData(SocktakingWeighSql, param, conn, sqlTran);
+                    int r3 = db.updateData(stocktakingWeighSql, param, conn, sqlTran);
 
                     sqlTran.Commit();
                     db.Close();
