@@ -89,7 +89,7 @@ namespace Checkout.DAL
                     string sql = null;
                     SqlParameter[] param = new SqlParameter[] { };
 
-                    bool isshow_header = DataConvert(checkoutHeader, ref sql ,ref param,"CHECKOUT_HEADER");
+                    DataConvert(checkoutHeader, ref sql ,ref param,"CHECKOUT_HEADER");
 
                     int result = db.updateData(sql,param,conn,sqlTran);
 
@@ -107,7 +107,7 @@ namespace Checkout.DAL
                     //插入checkout行档
                     foreach (Dictionary<string, object> item in checkoutItem)
                     {
-                        bool isshow = DataConvert(item, ref sql, ref param,"CHECKOUT_ITEM");
+                        DataConvert(item, ref sql, ref param,"CHECKOUT_ITEM");
 
                         int result2 = db.updateData(sql, param , conn, sqlTran);
 
@@ -144,9 +144,9 @@ namespace Checkout.DAL
                     string pauseOrderItemSql = "DELETE FROM PAUSE_ORDER_ITEM";
                     string stocktakingWeighSql = "DELETE FROM PRODUCT_STOCKTAKING_WEIGH";
 
-                    int r1 = db.updateData(pauseOrderSql, param, conn, sqlTran);
-                    int r2 = db.updateData(pauseOrderItemSql, param, conn, sqlTran);
-                    int r3 = db.updateData(stocktakingWeighSql, param, conn, sqlTran);
+                    db.updateData(pauseOrderSql, param, conn, sqlTran);
+                    db.updateData(pauseOrderItemSql, param, conn, sqlTran);
+                    db.updateData(stocktakingWeighSql, param, conn, sqlTran);
 
                     sqlTran.Commit();
                     db.Close();
@@ -203,9 +203,9 @@ namespace Checkout.DAL
                     string pauseOrderItemSql = "DELETE FROM PAUSE_ORDER_ITEM";
                     string stocktakingWeighSql = "DELETE FROM PRODUCT_STOCKTAKING_WEIGH";
 
-                    int r1 = db.updateData(pauseOrderSql, param, conn, sqlTran);
-                    int r2 = db.updateData(pauseOrderItemSql, param, conn, sqlTran);
-                    int r3 = db.updateData(stocktakingWeighSql, param, conn, sqlTran);
+                    db.updateData(pauseOrderSql, param, conn, sqlTran);
+                    db.updateData(pauseOrderItemSql, param, conn, sqlTran);
+                    db.updateData(stocktakingWeighSql, param, conn, sqlTran);
 
                     sqlTran.Commit();
                     db.Close();
